@@ -164,6 +164,7 @@ public partial class Form2 : Form {
 		bool JPRLResult = false;
 
 		if (Fix) {
+			Rotate = true;
 			pb_fix_Click(null, null);
 		}
 
@@ -176,6 +177,9 @@ public partial class Form2 : Form {
 			if (c_Action.SelectedIndex < 0) {
 				// If the ComboBox doesn't have a selected item...
 				c_Action.SelectedIndex = 0;
+			}
+			if (aJTSK) {
+				objPosition1.Grid = Grid.MGI_KM;
 			}
 			switch(c_Action.SelectedIndex) {
 				case 0:
@@ -778,6 +782,7 @@ public partial class Form2 : Form {
 			else {
 				aScale = aScale + 1.0;
 			}
+			aScale = Math.Round(aScale, 2);
 
 			Map1.Zoom = aScale;
 			Map1.Update();
@@ -804,6 +809,7 @@ public partial class Form2 : Form {
 			else {
 				aScale = aScale - 1.0;
 			}
+			aScale = Math.Round(aScale, 2);
 
 			Map1.Zoom = aScale;
 			Map1.Update();
@@ -1055,7 +1061,7 @@ public partial class Form2 : Form {
 		int iFix = 0;
 		Satellite Sat;
 		int lowerBound0 = 1;
-		int _count1 = objSats.Count - 1;
+		int _count1 = objSats.Count;
 		for (i = lowerBound0; i <= _count1; ++i) {
 			Sat = objSats.Item((short)i);
 			iFix += Sat.UsedForFix ? 1 : 0;
@@ -1725,6 +1731,43 @@ public partial class Form2 : Form {
 		}
 	}
 
+	/// <summary>
+	/// The map-sheet list: rows of Table1 with the sheet name (Map) and its extent in WGS 84
+	/// degrees (minx, miny, maxx, maxy). The first sheet becomes active.
+	/// </summary>
+	public void LoadMap(string aFileName) {
+
+		DataSet MapSet;
+		DataRow objDataRow;
+		int i;
+
+		if (string.CompareOrdinal(aFileName, "") != 0) {
+			if (!File.Exists(aFileName)) {
+				MessageBox.Show("Soubor " + aFileName + " neexistuje!");
+			}
+			else {
+				l_progress.Text = "Čtení map";
+				Application.DoEvents();
+
+				MapSet = new DataSet();
+				MapSet.ReadXml(aFileName);
+				Maps = new RMap[MapSet.Tables["Table1"].Rows.Count];
+				for (i = 0; i <= Maps.Length - 1; ++i) {
+					objDataRow = MapSet.Tables["Table1"].Rows[i];
+					Maps[i].MapName = objDataRow["Map"].ToString();
+					Maps[i].MinX = Convert.ToDouble(objDataRow["minx"], CultureInfo.InvariantCulture);
+					Maps[i].MinY = Convert.ToDouble(objDataRow["miny"], CultureInfo.InvariantCulture);
+					Maps[i].MaxX = Convert.ToDouble(objDataRow["maxx"], CultureInfo.InvariantCulture);
+					Maps[i].MaxY = Convert.ToDouble(objDataRow["maxy"], CultureInfo.InvariantCulture);
+				}
+				if (Maps.Length > 0) {
+					Map1.ActiveMapData(SysUtils.Trim(Maps[0].MapName));
+				}
+				Map1.Update();
+			}
+		}
+	}
+
 	public GpsShapeNET.Shape ObjShape;
 	public MapShape ObjMapShape;
 	public bool White;
@@ -1773,6 +1816,9 @@ public partial class Form2 : Form {
 		LoadImage(pb_Setup, "Miniled_Setup_off.jpg");
 		LoadImage(pb_psk, "Miniled_psk.jpg");
 		LoadImage(pb_move, "Miniled_move_on.jpg");
+		if (AutoOpenProject) {
+			LoadProject(AutoOpenProjectFile);
+		}
 	}
 
 	/// <summary>

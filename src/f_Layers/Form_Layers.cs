@@ -199,10 +199,23 @@ namespace f_Layers
 
     private void b_ClearLayer_Click(object sender, System.EventArgs e)
     {
+      ListViewItem Itm = ListView1.FocusedItem;
+      if ((Itm != null))
+      {
+        Map1.Layers.GetByName(Itm.Text).Clear();
+        Map1.Update();
+      }
     }
 
     private void b_DeleteLayer_Click(object sender, System.EventArgs e)
     {
+      ListViewItem Itm = ListView1.FocusedItem;
+      if ((Itm != null))
+      {
+        Map1.Layers.GetByName(Itm.Text).Delete();
+        ListView1.Items.Remove(Itm);
+        Map1.Update();
+      }
     }
 
     private void ListView1_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -1,6 +1,5 @@
 using System;
 using Borland.Delphi;
-using Borland.Delphi.Units;
 namespace Borland.Delphi
 {
   [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module, AllowMultiple = true), TUnitName("Borland.Delphi.System")]
