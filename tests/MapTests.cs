@@ -156,6 +156,7 @@ public class MapTests
       Ui.Click(F, "b_delete_Click");
       Assert.Equal("Smazat tento objekt?", Assert.Single(Ui.Answer(DialogResult.No, () => Click(F.Map1, 120, 160))));
       Assert.Equal(new[] { 2, 0, 0, 0 }, new[] { Line.Border.Width, Line.Border.Red, Line.Border.Green, Line.Border.Blue }.Select(V => (int)V));
+      Assert.Empty(Ui.Answer(DialogResult.No, () => F.map1_OnObjectDown(MouseButtons.Left, 0, Ui.Prague, new GpsViewNET.Point(0, 0), F.Map1.NewRectangle())));
       Ui.Answer(DialogResult.Yes, () => Click(F.Map1, 120, 160));
       Assert.DoesNotContain(Line, F.Map1.Layers.GetByName("EDIT").Objects);
     }

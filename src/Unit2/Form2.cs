@@ -286,8 +286,8 @@ public partial class Form2 : Form {
 	}
 
 	/// <summary>
-	/// A tap on a drawn object first runs the normal tap handling. In line-edit delete mode it then
-	/// highlights the object with a red, 3-wide border and asks before deleting it.
+	/// A tap on a drawn object first runs the normal tap handling. In line-edit delete mode a tapped
+	/// map shape is then highlighted with a red, 3-wide border and asked about before deleting it.
 	/// </summary>
 	internal void map1_OnObjectDown(MouseButtons Button, short Shift, Position objPosition, GpsViewNET.Point objPoint, IDrawObject objDrawObject) {
 		short sColor;
@@ -295,7 +295,7 @@ public partial class Form2 : Form {
 		DialogResult iRes;
 
 		map1_OnMouseDown(Button, Shift, objPosition, objPoint);
-		if (ActiveTool == 2 && ActiveSubTool == 2) {
+		if (ActiveTool == 2 && ActiveSubTool == 2 && objDrawObject is GpsViewNET.MapShape) {
 
 			MS = objDrawObject as GpsViewNET.MapShape;
 
