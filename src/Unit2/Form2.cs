@@ -113,32 +113,26 @@ public partial class Form2 : Form {
 
 	public bool AutoOpenProject {
 		get {
-			bool result;
-		result = FAutoOpenProject;
-		return result;
+			return FAutoOpenProject;
 		}
 		set {
-		FAutoOpenProject = value;
+			FAutoOpenProject = value;
 		}
 	}
 	public string AutoOpenProjectFile {
 		get {
-			string result;
-		result = FAutoOpenProjectFile;
-		return result;
+			return FAutoOpenProjectFile;
 		}
 		set {
-		FAutoOpenProjectFile = value;
+			FAutoOpenProjectFile = value;
 		}
 	}
 	public bool GPSFixed {
 		get {
-			bool result;
-		result = FGPSFixed;
-		return result;
+			return FGPSFixed;
 		}
 		set {
-		FGPSFixed = value;
+			FGPSFixed = value;
 		}
 	}
 

@@ -258,9 +258,7 @@ namespace f_Layers
     {
       get
       {
-        ListView result = default(ListView);
-        result = GetLV();
-        return result;
+        return GetLV();
       }
     }
 
@@ -272,9 +270,7 @@ namespace f_Layers
     {
       get
       {
-        GpsViewNET.Map result = default(GpsViewNET.Map);
-        result = this.FMap1;
-        return result;
+        return this.FMap1;
       }
       set
       {
