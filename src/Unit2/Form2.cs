@@ -890,8 +890,7 @@ public partial class Form2 : Form {
 			}
 
 			Attr = objShapeFile.GetAttribute(1);
-			int _count1 = Attr.Count;
-			for (i = 1; i <= _count1; ++i) {
+			for (i = 1; i <= Attr.Count; ++i) {
 				DatumName = Attr.GetColumnNameByIndex(i);
 				if (DatumName != null) {
 					DatumName = DatumName.ToUpper();
@@ -1054,9 +1053,7 @@ public partial class Form2 : Form {
 		int i;
 		int iFix = 0;
 		Satellite Sat;
-		int lowerBound0 = 1;
-		int _count1 = objSats.Count;
-		for (i = lowerBound0; i <= _count1; ++i) {
+		for (i = 1; i <= objSats.Count; ++i) {
 			Sat = objSats.Item((short)i);
 			iFix += Sat.UsedForFix ? 1 : 0;
 		}
@@ -1156,9 +1153,7 @@ public partial class Form2 : Form {
 		if (Maps != null && Maps.Length > 1 && objPosition != null) {
 			objPos = new Position();
 			MapN = "";
-			int lowerBound0 = 0;
-			int _count1 = Maps.Length - 1;
-			for (j = lowerBound0; j <= _count1; ++j) {
+			for (j = 0; j <= Maps.Length - 1; ++j) {
 				M = Maps[j];
 				M.Calc();
 
@@ -1317,9 +1312,7 @@ public partial class Form2 : Form {
 			F.LV.CheckBoxes = true;
 			GpsViewNET.Layer Lay;
 			ListViewItem LI;
-			int lowerBound0 = 1;
-			int _count1 = L.Count;
-			for (int i = lowerBound0; i <= _count1; ++i) {
+			for (int i = 1; i <= L.Count; ++i) {
 				Lay = L.GetByIndex(i);
 				LI = ListViewItemHelper.Create(new System.Windows.Forms.ListViewItem(), Lay.Name);
 				F.LV.Items.Add(LI);
@@ -1408,10 +1401,7 @@ public partial class Form2 : Form {
 			}
 			else {
 				iLastOdd = -1;
-				int lowerBound0 = 0;
-				int _count1 = Odds.Length - 1;
-				for (int i1 = lowerBound0; i1 <= _count1; ++i1) {
-					i = i1;
+				for (i = 0; i <= Odds.Length - 1; ++i) {
 					if (string.CompareOrdinal(Odds[i].ODD, aOdd) == 0) {
 						iLastOdd = i;
 						break;
@@ -1607,9 +1597,7 @@ public partial class Form2 : Form {
 				iPorost = 0;
 				iSkupina = 0;
 				Application.DoEvents();
-				int lowerBound0 = 1;
-				int _count1 = Attr.Count;
-				for (i = lowerBound0; i <= _count1; ++i) {
+				for (i = 1; i <= Attr.Count; ++i) {
 					DatumName = Attr.GetColumnNameByIndex(i);
 					if (DatumName != null) {
 						DatumName = DatumName.ToUpper();
