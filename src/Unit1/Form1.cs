@@ -276,9 +276,7 @@ namespace Unit1
 
     public void objParser_OnGpsFix(GpsToolsNET.GpsFix objFix)
     {
-      DateTime dt = default(DateTime);
       double d = 0;
-      dt = objFix.UTC;
       GpsToolsNET.Position Pos = objFix.Position;
       // Converts radians to degrees: 0.5 rad gives 28.6479 degrees.
       d = (Pos.LatitudeRads * 180 / 3.141592653589793);
@@ -306,8 +304,8 @@ namespace Unit1
 
     public void objParser_OnSatellites(GpsToolsNET.Satellites objSats)
     {
-      GpsToolsNET.Satellite objSat = default(GpsToolsNET.Satellite);
-      int n = 0;
+      GpsToolsNET.Satellite objSat;
+      int n;
       lstSats.Items.Clear();
       // The satellite collection is read 1-based, from 1 up to Count inclusive.
       for (n = 1; n <= objSats.Count; n++)

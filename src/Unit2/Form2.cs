@@ -153,7 +153,6 @@ public partial class Form2 : Form {
 	/// </summary>
 	internal void map1_OnMouseDown(MouseButtons Button, short Shift, Position objPosition, GpsViewNET.Point objPoint) {
 		string S = null;
-		Position objPosition1 = objPosition;
 		bool JPRLChecked = false;
 		bool JPRLResult = false;
 
@@ -162,7 +161,7 @@ public partial class Form2 : Form {
 			pb_fix_Click(null, null);
 		}
 
-		if (objPosition1 == null) {
+		if (objPosition == null) {
 			l_Coords.Text = "Invalid position.";
 		}
 		else {
@@ -173,33 +172,33 @@ public partial class Form2 : Form {
 				c_Action.SelectedIndex = 0;
 			}
 			if (aJTSK) {
-				objPosition1.Grid = Grid.MGI_KM;
+				objPosition.Grid = Grid.MGI_KM;
 			}
 			switch(c_Action.SelectedIndex) {
 				case 0:
-					l_Coords.Text = objPosition1.LongitudeString(0) + ", " + objPosition1.LatitudeString(0);
+					l_Coords.Text = objPosition.LongitudeString(0) + ", " + objPosition.LatitudeString(0);
 					break;
 				case 1:
 					S = "0.##";
-					l_Coords.Text = "x:" + SysUtils.FormatFloat(S, objPosition1.Easting) + " y:" + SysUtils.FormatFloat(S, objPosition1.Northing);
+					l_Coords.Text = "x:" + SysUtils.FormatFloat(S, objPosition.Easting) + " y:" + SysUtils.FormatFloat(S, objPosition.Northing);
 					break;
 				case 2:
-					JPRL(objPosition1, ref JPRLChecked, ref JPRLResult);
+					JPRL(objPosition, ref JPRLChecked, ref JPRLResult);
 					break;
 			}
 
 			// A negative ActiveTool is treated as the move tool.
 			switch(ActiveTool < 0 ? 0 : ActiveTool) {
 				case 0:
-					CheckMap(objPosition1);
-					Map1.Position = objPosition1;
+					CheckMap(objPosition);
+					Map1.Position = objPosition;
 					// Re-applies aScale, so a tap recentres the map without changing the zoom
 					// level.
 					Map1.Zoom = aScale;
 					Map1.Update();
 					break;
 				case 1:
-					if (JPRL(objPosition1, ref JPRLChecked, ref JPRLResult) && OnSelectJPRL != null)
+					if (JPRL(objPosition, ref JPRLChecked, ref JPRLResult) && OnSelectJPRL != null)
 					{
 						OnSelectJPRL(this, null);
 					}
@@ -211,7 +210,7 @@ public partial class Form2 : Form {
 					switch(ActiveSubTool) {
 						case 0:
 							ObjShape.NewNode(-1);
-							ObjShape.Position = objPosition1;
+							ObjShape.Position = objPosition;
 							break;
 					}
 					Map1.Update();
@@ -977,12 +976,10 @@ public partial class Form2 : Form {
 	/// </summary>
 	public void objParser_OnGpsFix(GpsFix objFix) {
 
-		DateTime S;
 		Position objPosition;
 		GpsViewNET.Rectangle objRect;
 
 		double dDist = 0;
-		S = objFix.UTC;
 		objPosition = objFix.Position;
 
 		b_Gps.BackColor = Color.Lime;
@@ -1471,10 +1468,7 @@ public partial class Form2 : Form {
 
 	public string GetExecutablePath() {
 
-		string S;
-
-		S = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-		return S;
+		return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
 	}
 
 	/// <summary>
@@ -1485,9 +1479,7 @@ public partial class Form2 : Form {
 		if (string.CompareOrdinal(aRootPath, "") == 0) {
 			aRootPath = GetExecutablePath();
 		}
-		string S;
-		S = Path.Combine(aRootPath, aRelativePath);
-		return S;
+		return Path.Combine(aRootPath, aRelativePath);
 	}
 
 	/// <summary>

@@ -159,8 +159,8 @@ namespace f_Layers
 
     private void ListView1_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
     {
-      GpsViewNET.Layer L = default(GpsViewNET.Layer);
-      ListViewItem Itm = null;
+      GpsViewNET.Layer L;
+      ListViewItem Itm;
       // Each list item's text must match a layer name in Map1, because the layer is found by that
       // name.
       Itm = ListView1.Items[e.Index];
@@ -189,8 +189,7 @@ namespace f_Layers
     /// </summary>
     private void ListView1_ItemActivate(object sender, System.EventArgs e)
     {
-      ListViewItem Itm = null;
-      Itm = ListView1.FocusedItem;
+      ListViewItem Itm = ListView1.FocusedItem;
       if ((Itm != null))
       {
         l_Layer.Text = "Vrstva: " + Itm.Text;
@@ -220,8 +219,7 @@ namespace f_Layers
 
     private void ListView1_SelectedIndexChanged(object sender, System.EventArgs e)
     {
-      ListViewItem Itm = null;
-      Itm = ListView1.FocusedItem;
+      ListViewItem Itm = ListView1.FocusedItem;
       if ((Itm != null))
       {
         GpsViewNET.Layer L = Map1.Layers.GetByName(Itm.Text);
