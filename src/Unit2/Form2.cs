@@ -762,9 +762,9 @@ public partial class Form2 : Form {
 	private void b_Plus_Click(object sender, EventArgs e) {
 
 
-		if (aScale <= 9.0f) {
+		if (aScale <= 9.0) {
 
-			if (aScale < 1.0f) {
+			if (aScale < 1.0) {
 				if (aScale < 0.1) {
 					aScale = aScale + 0.01;
 				}
@@ -791,7 +791,7 @@ public partial class Form2 : Form {
 
 		if (aScale >= 0.02) {
 
-			if (aScale <= 1.0f) {
+			if (aScale <= 1.0) {
 				if (aScale <= 0.1) {
 					aScale = aScale - 0.01;
 				}
@@ -876,7 +876,7 @@ public partial class Form2 : Form {
 
 				DatumName = "";
 				objPos = new Position();
-				if (B2Y <= 90.0f && B1Y >= -90.0f && B2X <= 180.0f && B1X >= -180.0f) {
+				if (B2Y <= 90.0 && B1Y >= -90.0 && B2X <= 180.0 && B1X >= -180.0) {
 					objPos.Datum = Datum.WGS_84;
 					DatumName = "WGS_84";
 				}
@@ -1625,7 +1625,7 @@ public partial class Form2 : Form {
 
 					DatumName = "";
 					objPos = new Position();
-					if (B2Y <= 90.0f && B1Y >= -90.0f && B2X <= 180.0f && B1X >= -180.0f) {
+					if (B2Y <= 90.0 && B1Y >= -90.0 && B2X <= 180.0 && B1X >= -180.0) {
 						objPos.Datum = Datum.WGS_84;
 						DatumName = "WGS_84";
 					}
@@ -1681,7 +1681,7 @@ public partial class Form2 : Form {
 
 					DatumName = "";
 					objPos = new Position();
-					if (B2Y <= 90.0f && B1Y >= -90.0f && B2X <= 180.0f && B1X >= -180.0f) {
+					if (B2Y <= 90.0 && B1Y >= -90.0 && B2X <= 180.0 && B1X >= -180.0) {
 						objPos.Datum = Datum.WGS_84;
 						DatumName = "WGS_84";
 					}
