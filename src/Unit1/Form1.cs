@@ -258,7 +258,7 @@ namespace Unit1
         Baud = objComStatus.BaudRate;
         ComPort = objComStatus.ComPort;
         // A port number of -1 means the data comes through GpsGate rather than a COM port.
-        if ((ComPort == -1))
+        if (ComPort == -1)
         {
           this.lcomstatus.Text = "GpsGate Direct!";
         }
@@ -279,9 +279,9 @@ namespace Unit1
       double d = 0;
       GpsToolsNET.Position Pos = objFix.Position;
       // Converts radians to degrees: 0.5 rad gives 28.6479 degrees.
-      d = (Pos.LatitudeRads * 180 / 3.141592653589793);
+      d = Pos.LatitudeRads * 180 / Math.PI;
       this.txtlatitude.Text = d.ToString();
-      d = (Pos.LongitudeRads * 180 / 3.141592653589793);
+      d = Pos.LongitudeRads * 180 / Math.PI;
       this.txtlongitude.Text = d.ToString();
       // The grid must be set to UTM before Easting, Northing and Zone are read.
       Pos.Grid = GpsToolsNET.Grid.grdUTM;
@@ -289,7 +289,7 @@ namespace Unit1
       this.txtNorthing.Text = Pos.Northing.ToString();
       this.txtzone.Text = Pos.Zone;
       // Altitude is only shown for fix type 3; otherwise the box keeps its last value.
-      if ((objFix.FixType == 3))
+      if (objFix.FixType == 3)
       {
         this.txtaltsea.Text = Pos.Altitude(0).ToString();
       }

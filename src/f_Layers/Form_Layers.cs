@@ -166,7 +166,7 @@ namespace f_Layers
       Itm = ListView1.Items[e.Index];
       // Map1 must be set before any box is checked, or this throws.
       L = Map1.Layers.GetByName(Itm.Text);
-      if ((L != null))
+      if (L != null)
       {
         // NewValue holds the state after the click; Checked is still the old one during ItemCheck.
         L.Enabled = (e.NewValue == CheckState.Checked);
@@ -190,7 +190,7 @@ namespace f_Layers
     private void ListView1_ItemActivate(object sender, System.EventArgs e)
     {
       ListViewItem Itm = ListView1.FocusedItem;
-      if ((Itm != null))
+      if (Itm != null)
       {
         l_Layer.Text = "Vrstva: " + Itm.Text;
       }
@@ -199,7 +199,7 @@ namespace f_Layers
     private void b_ClearLayer_Click(object sender, System.EventArgs e)
     {
       ListViewItem Itm = ListView1.FocusedItem;
-      if ((Itm != null))
+      if (Itm != null)
       {
         Map1.Layers.GetByName(Itm.Text).Clear();
         Map1.Update();
@@ -209,7 +209,7 @@ namespace f_Layers
     private void b_DeleteLayer_Click(object sender, System.EventArgs e)
     {
       ListViewItem Itm = ListView1.FocusedItem;
-      if ((Itm != null))
+      if (Itm != null)
       {
         Map1.Layers.GetByName(Itm.Text).Delete();
         ListView1.Items.Remove(Itm);
@@ -220,17 +220,17 @@ namespace f_Layers
     private void ListView1_SelectedIndexChanged(object sender, System.EventArgs e)
     {
       ListViewItem Itm = ListView1.FocusedItem;
-      if ((Itm != null))
+      if (Itm != null)
       {
         GpsViewNET.Layer L = Map1.Layers.GetByName(Itm.Text);
         // "_main" cannot be deleted or cleared, and "EDIT" can be cleared but not deleted.
-        if ((Itm.Text == "_main"))
+        if (Itm.Text == "_main")
         {
           b_DeleteLayer.Enabled = false;
           b_ClearLayer.Enabled = false;
           l_LayerInfo.Text = "Info: Systémová informační vrstva";
         }
-        else if ((Itm.Text == "EDIT"))
+        else if (Itm.Text == "EDIT")
         {
           b_DeleteLayer.Enabled = false;
           b_ClearLayer.Enabled = true;
