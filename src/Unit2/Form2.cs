@@ -1651,7 +1651,7 @@ public partial class Form2 : Form {
 
 	public void LoadEdit(string aFileName) {
 
-		ShapeFile DETshp;
+		ShapeFile objShapeFile;
 		GpsViewNET.Brush B;
 		string DatumName;
 		Position objPos;
@@ -1673,11 +1673,11 @@ public partial class Form2 : Form {
 				l_progress.Text = "Čtení EDIT";
 				Application.DoEvents();
 
-				DETshp = new ShapeFile();
-				EDITshp = DETshp;
-				DETshp.Open(aFileName, GpsShapeNET.FileMode.fmOpenRead);
-				if (DETshp.DatumGridTemplate == null) {
-					DETshp.GetBoundingBox(ref B1X, ref B2X, ref B1Y, ref B2Y, ref dumyX, ref dumyY, ref dumyX1, ref dumyY1);
+				objShapeFile = new ShapeFile();
+				EDITshp = objShapeFile;
+				objShapeFile.Open(aFileName, GpsShapeNET.FileMode.fmOpenRead);
+				if (objShapeFile.DatumGridTemplate == null) {
+					objShapeFile.GetBoundingBox(ref B1X, ref B2X, ref B1Y, ref B2Y, ref dumyX, ref dumyY, ref dumyX1, ref dumyY1);
 
 					DatumName = "";
 					objPos = new Position();
@@ -1690,11 +1690,11 @@ public partial class Form2 : Form {
 						DatumName = "JTSK";
 						objPos.Grid = Grid.MGI_KM;
 					}
-					DETshp.DatumGridTemplate = objPos;
+					objShapeFile.DatumGridTemplate = objPos;
 				}
 
 
-				MSF = Map1.NewMapShapeFile(DETshp);
+				MSF = Map1.NewMapShapeFile(objShapeFile);
 				MSF.Resolution = 2;
 				B = new GpsViewNET.Brush();
 				B.Green = 255;
