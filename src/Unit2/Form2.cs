@@ -139,7 +139,7 @@ public partial class Form2 : Form {
 
 	protected override void Dispose (bool Disposing) {
 		if (Disposing) {
-			if (!(components == null)) {
+			if (components != null) {
 				components.Dispose();
 			}
 		}
@@ -1277,7 +1277,7 @@ public partial class Form2 : Form {
 				MoveControl(b_delete, _move);
 
 				Application.DoEvents();
-				if (((j % 3)) == 0) {
+				if (j % 3 == 0) {
 					_move = _move + _step;
 				}
 			}
